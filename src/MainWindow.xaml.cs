@@ -15,8 +15,6 @@ namespace DependencyViewer
     using System.Threading;
     using DependencyViewer.Search;
 
-    public delegate void FileLoadedEvent(object sender, object args);
-
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>

@@ -13,9 +13,6 @@ namespace DependencyViewer.Draw
 {
     using DependencyViewer.IO;
 
-    delegate void ControlUpdatedEvent(object sender, object args);
-    delegate void SentenceChangedEvent(object sender, object args);
-
     /// <summary>
     /// Base for sentence views: subclasses rebuild CanvasRoot in UpdateControl and set Width and
     /// Height, which the save methods use as the output size.
