@@ -240,6 +240,7 @@ namespace DependencyViewer
             OpenFileDialog openDialog = new OpenFileDialog();
             openDialog.Title = "Open conll file";
             openDialog.Multiselect = false;
+            openDialog.Filter = "CoNLL files|*.*|Stanford files|*.*";
             if ((bool)!openDialog.ShowDialog())
             {
                 return;
@@ -254,7 +255,7 @@ namespace DependencyViewer
             ContrastSentences.Clear();
             try
             {
-                ConllReader reader = new ConllReader();
+                DependencyReader reader = openDialog.FilterIndex == 2 ? (DependencyReader)new StanfordReader() : new ConllReader();
                 reader.StartReading(fileName, "utf-8");
                 DependencySentence s;
                 while ((s = reader.NextSentence()) != null)
@@ -288,6 +289,7 @@ namespace DependencyViewer
             OpenFileDialog openDialog = new OpenFileDialog();
             openDialog.Title = "Open contrast conll file";
             openDialog.Multiselect = false;
+            openDialog.Filter = "CoNLL files|*.*|Stanford files|*.*";
             if ((bool)!openDialog.ShowDialog())
             {
                 return;
@@ -296,7 +298,7 @@ namespace DependencyViewer
             ContrastSentences.Clear();
             try
             {
-                ConllReader reader = new ConllReader();
+                DependencyReader reader = openDialog.FilterIndex == 2 ? (DependencyReader)new StanfordReader() : new ConllReader();
                 reader.StartReading(t_fileName, "utf-8");
                 Int32 cnt = 0;
                 Boolean t_flag = true;

@@ -80,6 +80,9 @@ namespace DependencyViewer.IO {
 					}
 				}
 			}
+			// Each word is listed under its head once all heads are known, as ConllReader does.
+			for(var i = 1; i < dependencySentence.Length; i++)
+				dependencySentence[i].Head.Childs.Add(dependencySentence[i]);
 			return dependencySentence;
 		}
 	}
