@@ -95,12 +95,12 @@ namespace DependencyViewer.Statistic
             foreach (var sentence in Sentences)
             {
                 // The word count for a sentence is one less than its Length. For example, Length 6
-                // adds 5 words. Index 0 is never read by the loop below.
+                // adds 5 words, at indices 1 to 5. Index 0 is never read by the loop below.
                 int len = sentence.Length - 1;
                 wordCount += len;
                 if (sentenceLengthCount.ContainsKey(len)) ++sentenceLengthCount[len];
                 else sentenceLengthCount.Add(len, 1);
-                for (int i = 1; i < len; ++i)
+                for (int i = 1; i <= len; ++i)
                 {
                     DependencyWord word = sentence[i];
                     string posTag = word.CPosTag;
