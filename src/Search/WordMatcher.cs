@@ -28,7 +28,7 @@ namespace DependencyViewer.Search {
 			// The pattern may match either the fine or the coarse tag.
 			if(PosRegex != null && !PosRegex.IsMatch(word.PosTag) && !PosRegex.IsMatch(word.CPosTag))
 				return false;
-			if(LabelRegex != null && !LabelRegex.IsMatch(word.DepRel))
+			if(LabelRegex != null && !LabelRegex.IsMatch(word.DepRel ?? ""))
 				return false;
 			// The head pattern is tested at the word's head index, with the current index as its
 			// base.

@@ -40,6 +40,7 @@ namespace DependencyViewer.Tests
         [InlineData("{,3}:: [NN.*]<nsubj>", false, true)]
         [InlineData("John && trees", true, false)]
         [InlineData("fly || nothing", false, true)]
+        [InlineData("-><dobj>", true, false)]
         [InlineData("", true, true)]
         public void QueriesMatchOnlyTheirSentences(string query, bool john, bool birds)
         {
