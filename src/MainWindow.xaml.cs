@@ -253,16 +253,15 @@ namespace DependencyViewer
             Sentences.Clear();
             ContrastDependencyFileName = "";
             ContrastSentences.Clear();
+            DependencyReader reader = openDialog.FilterIndex == 2 ? (DependencyReader)new StanfordReader() : new ConllReader();
             try
             {
-                DependencyReader reader = openDialog.FilterIndex == 2 ? (DependencyReader)new StanfordReader() : new ConllReader();
                 reader.StartReading(fileName, "utf-8");
                 DependencySentence s;
                 while ((s = reader.NextSentence()) != null)
                 {
                     Sentences.Add(s);
                 }
-                reader.EndReading();
                 DependencyFileName = openDialog.FileName;
             }
             catch (Exception ex)
@@ -276,6 +275,7 @@ namespace DependencyViewer
             {
                 // Runs whether reading succeeded or failed. UpdateView replaces this text only
                 // when at least one sentence was read. OnFileLoaded lets search windows refresh.
+                reader.EndReading();
                 _index = 0;
                 _textBlock.Text = "!! FILE FORMAT READ ERROR !!";
                 UpdateView();
@@ -296,9 +296,9 @@ namespace DependencyViewer
             }
             String t_fileName = openDialog.FileName;
             ContrastSentences.Clear();
+            DependencyReader reader = openDialog.FilterIndex == 2 ? (DependencyReader)new StanfordReader() : new ConllReader();
             try
             {
-                DependencyReader reader = openDialog.FilterIndex == 2 ? (DependencyReader)new StanfordReader() : new ConllReader();
                 reader.StartReading(t_fileName, "utf-8");
                 Int32 cnt = 0;
                 Boolean t_flag = true;
@@ -352,6 +352,7 @@ namespace DependencyViewer
             }
             finally
             {
+                reader.EndReading();
                 UpdateView();
                 OnFileLoaded(null);
             }
@@ -374,19 +375,21 @@ namespace DependencyViewer
             String fileName = saveDialog.FileName;
             // Writes the conll file and "<name>.changelog" next to it, one entry per sentence in
             // the same order. Both files are overwritten.
-            StreamWriter sw = new StreamWriter(fileName, false, System.Text.Encoding.UTF8);
-            StreamWriter log = new StreamWriter(fileName + ".changelog", false, System.Text.Encoding.UTF8);
-            foreach (DependencySentence s in Sentences)
+            using (StreamWriter sw = new StreamWriter(fileName, false, System.Text.Encoding.UTF8))
+            using (StreamWriter log = new StreamWriter(fileName + ".changelog", false, System.Text.Encoding.UTF8))
             {
-                sw.WriteLine(s.ToConllString());
+                foreach (DependencySentence s in Sentences)
+                {
+                    sw.WriteLine(s.ToConllString());
+                    sw.Flush();
+                    log.WriteLine(s.ToActionString());
+                    log.Flush();
+                }
                 sw.Flush();
-                log.WriteLine(s.ToActionString());
+                sw.Close();
                 log.Flush();
+                log.Close();
             }
-            sw.Flush();
-            sw.Close();
-            log.Flush();
-            log.Close();
         }
 
         /// <summary>

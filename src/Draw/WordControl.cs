@@ -79,25 +79,33 @@ namespace DependencyViewer.Draw
             graphics.TranslateTransform((float)Margin.Left, (float)Margin.Top);
 
             // Draw border
-            graphics.DrawRectangle(new System.Drawing.Pen(System.Drawing.Color.Black, 1), 0, 0, (float)Width, (float)Height);
+            graphics.DrawRectangle(System.Drawing.Pens.Black, 0, 0, (float)Width, (float)Height);
             
             // Draw texts
-            var formHeight = (ShowDepRel ? 0.375f : 0.54545456f) * (float)Height;
-            // Row heights as fractions of Height: with DepRel 0.375 + 0.3125 + 0.3125 = 1, without
-            // it about 0.545 + 0.455 = 1.
-            var posHeight = (ShowDepRel ? 0.3125f : 0.45454547f) * (float)Height;
-            var depHeight = 0.3125f * (float)Height;
+            // Row heights as fractions of Height, as the rows are shown: with both tag rows 0.375 +
+            // 0.3125 + 0.3125 = 1, with one about 0.545 + 0.455 = 1, and with none the form alone.
+            var formHeight = (ShowDepRel && ShowPosTag ? 0.375f : ShowDepRel || ShowPosTag ? 0.54545456f : 1f) * (float)Height;
+            var posHeight = ShowPosTag ? (ShowDepRel ? 0.3125f : 0.45454547f) * (float)Height : 0f;
+            var depHeight = (ShowPosTag ? 0.3125f : 0.45454547f) * (float)Height;
 
             var sf = new System.Drawing.StringFormat();
             sf.Alignment = System.Drawing.StringAlignment.Center;
             sf.LineAlignment = System.Drawing.StringAlignment.Center;
+            var formFont = new System.Drawing.Font(FontFamily.Source, 9);
+            var tagFont = new System.Drawing.Font(FontFamily.Source, 7.5f);
 
-            graphics.DrawString(Word.Form, new System.Drawing.Font(FontFamily.Source, 9), new System.Drawing.SolidBrush(System.Drawing.Color.Black), new System.Drawing.RectangleF(0, 0, (float)Width, formHeight), sf);
-            graphics.DrawString(Word.Id + " | " + Word.CPosTag, new System.Drawing.Font(FontFamily.Source, 7.5f), new System.Drawing.SolidBrush(System.Drawing.Color.Gray), new System.Drawing.RectangleF(0, formHeight, (float)Width, posHeight), sf);
+            graphics.DrawString(Word.Form, formFont, System.Drawing.Brushes.Black, new System.Drawing.RectangleF(0, 0, (float)Width, formHeight), sf);
+            if (ShowPosTag)
+            {
+                graphics.DrawString(Word.Id + " | " + Word.CPosTag, tagFont, System.Drawing.Brushes.Gray, new System.Drawing.RectangleF(0, formHeight, (float)Width, posHeight), sf);
+            }
             if (ShowDepRel)
             {
-                graphics.DrawString(Word.DepRel, new System.Drawing.Font(FontFamily.Source, 7.5f), new System.Drawing.SolidBrush(System.Drawing.Color.DarkBlue), new System.Drawing.RectangleF(0, formHeight + posHeight, (float)Width, depHeight), sf);
+                graphics.DrawString(Word.DepRel, tagFont, System.Drawing.Brushes.DarkBlue, new System.Drawing.RectangleF(0, formHeight + posHeight, (float)Width, depHeight), sf);
             }
+            formFont.Dispose();
+            tagFont.Dispose();
+            sf.Dispose();
 
             graphics.ResetTransform();
         }

@@ -22,7 +22,7 @@ namespace DependencyViewer.IO
 
         public void EndReading()
         {
-            Reader.Close();
+            if (Reader != null) Reader.Close();
             Reader = null;
             CurrentLineIndex = -1;
         }
