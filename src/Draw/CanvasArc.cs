@@ -326,7 +326,9 @@ namespace DependencyViewer.Draw
             
             graphics.TranslateTransform(textX, textY);
             // The printed label uses a fixed 9-point font, not TextSize.
-            graphics.DrawString(_textBlock.Text, new Font(_textBlock.FontFamily.Source,9), new SolidBrush(textColor), 0, 0);
+            using (var font = new Font(_textBlock.FontFamily.Source, 9))
+            using (var brush = new SolidBrush(textColor))
+                graphics.DrawString(_textBlock.Text, font, brush, 0, 0);
             // This clears every transform on graphics, including any the caller had set.
             graphics.ResetTransform();
             

@@ -155,6 +155,8 @@ namespace DependencyViewer.Draw
             // 300 x 120 panel gets a 302 x 122 frame.
             var metaFile = new System.Drawing.Imaging.Metafile(path.LocalPath, hdc, frame, System.Drawing.Imaging.MetafileFrameUnit.Pixel);
             graphics.ReleaseHdc();
+            graphics.Dispose();
+            bitmap.Dispose();
 
             // Graphics on the meta file is used as DrawTarget
             graphics = Graphics.FromImage(metaFile);

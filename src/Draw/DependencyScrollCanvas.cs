@@ -40,6 +40,8 @@ namespace DependencyViewer.Draw {
 			set {
 				// The panel is added first so the scroll bars, added later, are drawn above it.
 				Children.RemoveRange(0, Children.Count);
+				if(_dependencyPanel != null)
+					_dependencyPanel.ControlUpdated -= DependencyPanelControlUpdated;
 				_dependencyPanel = value;
 				Children.Add(_dependencyPanel);
 				Children.Add(_verScrollBar);

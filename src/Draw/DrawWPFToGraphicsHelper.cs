@@ -17,7 +17,8 @@ namespace DependencyViewer.Draw
 
         public static void DrawLine(System.Drawing.Graphics graphics, System.Drawing.Color color, float thickness, System.Windows.Shapes.Line line)
         {
-            graphics.DrawLine(new System.Drawing.Pen(color, thickness), (float)line.X1, (float)line.Y1, (float)line.X2, (float)line.Y2);
+            using (var pen = new System.Drawing.Pen(color, thickness))
+                graphics.DrawLine(pen, (float)line.X1, (float)line.Y1, (float)line.X2, (float)line.Y2);
         }
 
         /// <summary>
@@ -32,7 +33,8 @@ namespace DependencyViewer.Draw
                 var point = polyLine.Points[i];
                 points[i] = new System.Drawing.PointF((float)point.X, (float)point.Y);
             }
-            graphics.DrawLines(new System.Drawing.Pen(color, thickness), points);
+            using (var pen = new System.Drawing.Pen(color, thickness))
+                graphics.DrawLines(pen, points);
         }
     }
 }
