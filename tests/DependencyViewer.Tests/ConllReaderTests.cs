@@ -43,6 +43,16 @@ namespace DependencyViewer.Tests
         }
 
         [Fact]
+        public void FileThatCannotBeOpenedThrowsAndCanStillBeEnded()
+        {
+            // As File > Open does: the reader is ended in finally, also when opening failed.
+            var reader = new ConllReader();
+            Assert.ThrowsAny<IOException>(() => reader.StartReading(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())));
+            reader.EndReading();
+            Assert.Null(reader.NextSentence());
+        }
+
+        [Fact]
         public void NextSentenceBeforeStartReadingReturnsNull()
         {
             Assert.Null(new ConllReader().NextSentence());
