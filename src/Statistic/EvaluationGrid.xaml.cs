@@ -98,7 +98,7 @@ namespace DependencyViewer.Statistic
 
             int totalWordCount = 0;
 
-            int totalRootCount = 0;
+            int totalPunctuationCount = 0;
             int totalRightHeadCount = 0;
             int totalRightHeadAndLabelCount = 0;
             int totalRHALCIgnoringPunctuation = 0;
@@ -126,9 +126,9 @@ namespace DependencyViewer.Statistic
                     if (word.CPosTag == "PU")
                     {
                         isPunc = true;
-                        // This counts "PU" words, not roots. It is subtracted from totalWordCount
-                        // to give the denominator of the punctuation-ignored scores.
-                        totalRootCount++;
+                        // Subtracted from totalWordCount to give the denominator of the
+                        // punctuation-ignored scores.
+                        totalPunctuationCount++;
                     }
 
                     if (word.HeadIndex == contrastWord.HeadIndex)
@@ -166,8 +166,8 @@ namespace DependencyViewer.Statistic
             contentString += "Unlabeled attachment score: " + totalRightHeadCount + " / " + totalWordCount + " * 100 = " + String.Format("{0:F2}", (double)totalRightHeadCount * 100 / totalWordCount) + " %\n";
             contentString += "\n";
             contentString += "Evaluation with punctuations ingnored (may only be suitable for conll format):\n";
-            contentString += "Labeled attachment score: " + totalRHALCIgnoringPunctuation + " / " + (totalWordCount - totalRootCount) + " * 100 = " + String.Format("{0:F2}", (double)totalRHALCIgnoringPunctuation * 100 / (totalWordCount - totalRootCount)) + " %\n";
-            contentString += "Unlabeled attachment score: " + totalRHCIgnoringPunctuation + " / " + (totalWordCount - totalRootCount) + " * 100 = " + String.Format("{0:F2}", (double)totalRHCIgnoringPunctuation * 100 / (totalWordCount - totalRootCount)) + " %";
+            contentString += "Labeled attachment score: " + totalRHALCIgnoringPunctuation + " / " + (totalWordCount - totalPunctuationCount) + " * 100 = " + String.Format("{0:F2}", (double)totalRHALCIgnoringPunctuation * 100 / (totalWordCount - totalPunctuationCount)) + " %\n";
+            contentString += "Unlabeled attachment score: " + totalRHCIgnoringPunctuation + " / " + (totalWordCount - totalPunctuationCount) + " * 100 = " + String.Format("{0:F2}", (double)totalRHCIgnoringPunctuation * 100 / (totalWordCount - totalPunctuationCount)) + " %";
 
             _contentTextBox.Text = contentString;
 
