@@ -210,18 +210,18 @@ namespace DependencyViewer
             // "C:\out\dep.PNG" gives "png". A name with no dot gives "", which falls through to
             // the extension message.
             int dotIndex = s.LastIndexOf('.');
-            String t = dotIndex >= 0 ? s.Substring(dotIndex + 1).ToLower() : "";
-            if (t == "xps")
+            String extension = dotIndex >= 0 ? s.Substring(dotIndex + 1).ToLower() : "";
+            if (extension == "xps")
             {
                 CurrentCanvas.DependencyPanel.SaveImageToXps(uri);
                 return;
             }
-            if (t == "png")
+            if (extension == "png")
             {
                 CurrentCanvas.DependencyPanel.SaveImageToPng(uri);
                 return;
             }
-            if (t == "emf")
+            if (extension == "emf")
             {
                 CurrentCanvas.DependencyPanel.SaveImageToEmf(uri);
                 return;
@@ -294,16 +294,16 @@ namespace DependencyViewer
             {
                 return;
             }
-            String t_fileName = openDialog.FileName;
+            String fileName = openDialog.FileName;
             ContrastSentences.Clear();
             DependencyReader reader = openDialog.FilterIndex == 2 ? (DependencyReader)new StanfordReader() : new ConllReader();
             try
             {
-                reader.StartReading(t_fileName, "utf-8");
+                reader.StartReading(fileName, "utf-8");
                 Int32 cnt = 0;
-                Boolean t_flag = true;
-                DependencySentence t_s;
-                while ((t_s = reader.NextSentence()) != null)
+                Boolean wordCountsMatch = true;
+                DependencySentence contrastSentence;
+                while ((contrastSentence = reader.NextSentence()) != null)
                 {
                     // A contrast file with more sentences than the main file pushes cnt past
                     // Sentences.Count. For example, with 3 main sentences the fourth contrast
@@ -315,20 +315,20 @@ namespace DependencyViewer
                     }
                     // Sentences are paired by position, and each pair must have the same word
                     // count. cnt in the message is the 0-based sentence index.
-                    if (t_s.Length != Sentences[cnt].Length)
+                    if (contrastSentence.Length != Sentences[cnt].Length)
                     {
-                        t_flag = false;
+                        wordCountsMatch = false;
                         ContrastSentences.Clear();
                         ContrastDependencyFileName = "";
                         MessageBox.Show("The word counts of " + cnt + "th sentences in contrast dependency file and dependency file are not of the same!");
                         break;
                     }
-                    ContrastSentences.Add(t_s);
+                    ContrastSentences.Add(contrastSentence);
                     ++cnt;
                 }
                 // After a word count mismatch the message has already been shown, so the sentence
                 // count check is skipped.
-                if (t_flag)
+                if (wordCountsMatch)
                 {
                     // Fewer contrast sentences leave cnt below Sentences.Count, so the file is
                     // also rejected.
@@ -611,7 +611,7 @@ namespace DependencyViewer
             AboutWindow wnd = new AboutWindow();
             wnd.Owner = this;
             wnd.ShowInTaskbar = false;
-            Nullable<bool> b = wnd.ShowDialog();
+            wnd.ShowDialog();
         }
 
         private void GetHelp(Object sender, RoutedEventArgs e)
@@ -647,7 +647,7 @@ namespace DependencyViewer
             StatisticWindow wnd = new StatisticWindow(this);
             wnd.Owner = this;
             wnd.ShowInTaskbar = false;
-            Nullable<bool> b = wnd.ShowDialog();
+            wnd.ShowDialog();
         }
         #endregion
 
