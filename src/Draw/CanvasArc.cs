@@ -22,9 +22,9 @@ namespace DependencyViewer.Draw
     {
         private const double ArrowLenght = 10;
         /// <summary>
-        /// Radians (about -75 degrees); negated when Top2Bottom is false.
+        /// Radians (-75 degrees); negated when Top2Bottom is false.
         /// </summary>
-        private const double ArrowAngle = -1.3089969389957472;
+        private const double ArrowAngle = -75 * Math.PI / 180;
 
         private double _x1;
         private double _x2;
@@ -260,8 +260,8 @@ namespace DependencyViewer.Draw
             double textLineWidtdh = (lineLength - textWidth) / 2;
             // Centred on the line when it fits inline; otherwise lifted its full height above an
             // upper arc, or hung below a lower one.
-            double wordTextWidth = textLineWidtdh >= 0 && TextInLine ? textHeight / 2 : (Top2Bottom ? textHeight : 0);
-            _textBlock.RenderTransform = new TranslateTransform((Left2Right ? X1 : X2) + textLineWidtdh, Y2 - wordTextWidth);
+            double textOffsetY = textLineWidtdh >= 0 && TextInLine ? textHeight / 2 : (Top2Bottom ? textHeight : 0);
+            _textBlock.RenderTransform = new TranslateTransform((Left2Right ? X1 : X2) + textLineWidtdh, Y2 - textOffsetY);
 
             Width = Math.Max(lineLength, textWidth);
             Height = Math.Abs(Y2 - Y1) + (textLineWidtdh >= 0 && TextInLine ? textHeight / 2 : textHeight);

@@ -83,10 +83,10 @@ namespace DependencyViewer.Draw
             
             // Draw texts
             // Row heights as fractions of Height, as the rows are shown: with both tag rows 0.375 +
-            // 0.3125 + 0.3125 = 1, with one about 0.545 + 0.455 = 1, and with none the form alone.
-            var formHeight = (ShowDepRel && ShowPosTag ? 0.375f : ShowDepRel || ShowPosTag ? 0.54545456f : 1f) * (float)Height;
-            var posHeight = ShowPosTag ? (ShowDepRel ? 0.3125f : 0.45454547f) * (float)Height : 0f;
-            var depHeight = (ShowPosTag ? 0.3125f : 0.45454547f) * (float)Height;
+            // 0.3125 + 0.3125 = 1, with one 6/11 + 5/11 = 1, and with none the form alone.
+            var formHeight = (ShowDepRel && ShowPosTag ? 0.375f : ShowDepRel || ShowPosTag ? 6f / 11 : 1f) * (float)Height;
+            var posHeight = ShowPosTag ? (ShowDepRel ? 0.3125f : 5f / 11) * (float)Height : 0f;
+            var depHeight = (ShowPosTag ? 0.3125f : 5f / 11) * (float)Height;
 
             var sf = new System.Drawing.StringFormat();
             sf.Alignment = System.Drawing.StringAlignment.Center;
