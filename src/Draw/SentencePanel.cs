@@ -57,8 +57,7 @@ namespace DependencyViewer.Draw
         /// </summary>
         public override void UpdateControl()
         {
-            var canvasRootNumber = CanvasRoot.Children.Count;
-            CanvasRoot.Children.RemoveRange(0, canvasRootNumber);
+            CanvasRoot.Children.RemoveRange(0, CanvasRoot.Children.Count);
             _arcList.Clear();
             _wordList.Clear();
             _contrastArcList.Clear();

@@ -21,7 +21,7 @@ namespace DependencyViewer.IO {
 				if(lineStr == null) {
 					return null;
 				}
-			} while(!(lineStr.Trim() != ""));
+			} while(lineStr.Trim() == "");
 
 			// A sentence is a block of non-blank lines: the first holds the tagged tokens and the
 			// rest hold dependencies.
